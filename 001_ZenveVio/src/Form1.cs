@@ -230,14 +230,11 @@ namespace ZenveVio
             // If any install failed, report it or ask the user whether to continue.
             if (failedInstallCount > 0)
             {
-                if (productmsi != null)
+                if (productmsi == null || productmsi.Length == 0)
                 {
-                    if (productmsi.Length == 0)
-                    {
-                        MessageBox.Show("Installation failed for one or more install packages.\r\nIf the issue persists, please contact support for assistance.", "Installation Failed",
-                            MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        return false;
-                    }
+                    MessageBox.Show("Installation failed for one or more install packages.\r\nIf the issue persists, please contact support for assistance.", "Installation Failed",
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
                 }
                 else if (MessageBox.Show("Installation failed on one or more prerequisites.\r\nIf the issue persists, please contact support for assistance.\r\n\r\n Do you wish to proceed anyway?"
                     , "Installation Failed", MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
