@@ -63,10 +63,16 @@ namespace ZenveVio.Tests
             return Registry.LocalMachine.CreateSubKey(name);
         }
 
+        /// <summary>A package of the msiexec stand-in</summary>
+        public static string PackageOf(Guid code)
+        {
+            return "ProductCode={" + code.ToString().ToUpper() + "}\n";
+        }
+
         /// <summary>Writes a package of the msiexec stand-in (relative to the working directory) and returns its file name</summary>
         public static string Package(string path, Guid code)
         {
-            File.WriteAllText(path, "ProductCode={" + code.ToString().ToUpper() + "}\n");
+            File.WriteAllText(path, PackageOf(code));
             return Path.GetFileName(path);
         }
 
@@ -148,7 +154,7 @@ namespace ZenveVio.Tests
     }
 
     /// <summary>
-    /// Runs Form1 to its close as Program.Main does, on a thread of its own, clicking the button named
+    /// Runs Form1 to its close as Program.Main does, on the tests' UI thread, clicking the button named
     /// answer (else the first) of each message box it shows
     /// </summary>
     public sealed class FormRun

@@ -89,7 +89,7 @@ namespace ZenveVio.Tests
             using (PackageServer server = new PackageServer())
             {
                 Guid served = box.NewCode(), missing = box.NewCode(), local = box.NewCode();
-                server.Files[served + ".msi"] = "ProductCode={" + served + "}\n";
+                server.Files[served + ".msi"] = Sandbox.PackageOf(served);
                 Sandbox.Package(Path.Combine("Prereqs", local + ".msi"), local);
                 BootInst inst = Sandbox.Sample();
                 inst.ProductInfo[0].ProdFileName = "";
@@ -167,7 +167,7 @@ namespace ZenveVio.Tests
             using (PackageServer server = new PackageServer())
             {
                 Guid prereq = box.NewCode(), product = box.NewCode();
-                server.Files[prereq + ".msi"] = "ProductCode={" + prereq + "}\n";
+                server.Files[prereq + ".msi"] = Sandbox.PackageOf(prereq);
                 BootInst inst = Sandbox.Sample();
                 inst.ProductInfo[0].ProdFileName = Sandbox.Package("UtilAbility.msi", product);
                 AddPrereq(inst, "Crystal Library Runtime", prereq, server.Url + prereq + ".msi");
